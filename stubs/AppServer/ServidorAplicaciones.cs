@@ -20,11 +20,18 @@ namespace AppServer
 
         public static void Main(string[] args)
         {
-            ServiceHost host = new ServiceHost(typeof(ServidorAplicaciones));
-            host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://" + args[0] + "/" + args[1]);
-            host.Open();
-            Console.WriteLine("Servidor de aplicaciones escuchando en net.tcp://" + args[0] + "/" + args[1]);
+            ServiceHost host = Abrir(args[0], args[1]);
+            Console.WriteLine("Servidor de aplicaciones escuchando en " + host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
+        }
+
+        // Abre el servicio en net.tcp://{valueA}/{valueB}, como lo busca Set_Appserver
+        public static ServiceHost Abrir(string valueA, string valueB)
+        {
+            ServiceHost host = new ServiceHost(typeof(ServidorAplicaciones));
+            host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
+            host.Open();
+            return host;
         }
 
         private void ValidaSesion()

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
 using KNmIcflaBD;
-using KNmIcflaBD.ServiceReference;
 using Xunit;
 
 namespace KNmIcflaBD.Tests
@@ -14,15 +13,7 @@ namespace KNmIcflaBD.Tests
 
         public ServidorDePrueba()
         {
-            Host = Abrir("localhost:8091");
-        }
-
-        public static ServiceHost Abrir(string direccion)
-        {
-            ServiceHost host = new ServiceHost(typeof(ServidorAplicaciones));
-            host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://" + direccion + "/KNmIcfla");
-            host.Open();
-            return host;
+            Host = ServidorAplicaciones.Abrir("localhost:8091", "KNmIcfla");
         }
 
         public void Dispose()
@@ -165,7 +156,7 @@ namespace KNmIcflaBD.Tests
         [Fact]
         public void SesionCaida_SeRecuperaDondeElCodigoLoHace()
         {
-            ServiceHost host = ServidorDePrueba.Abrir("localhost:8092");
+            ServiceHost host = ServidorAplicaciones.Abrir("localhost:8092", "KNmIcfla");
             KNmIcfla registros = Conectado("localhost:8092");
             KNmIcfla sql = Conectado("localhost:8092");
             KNmIcfla generico = Conectado("localhost:8092");
@@ -173,7 +164,7 @@ namespace KNmIcflaBD.Tests
             int errores;
             registros.AS_ApplyUpdates("Caida", "fila1", 0, out errores, ref owner);
             host.Abort();
-            host = ServidorDePrueba.Abrir("localhost:8092");
+            host = ServidorAplicaciones.Abrir("localhost:8092", "KNmIcfla");
             try
             {
                 Assert.Equal("fila1", Filas(registros, "Caida", ""));
