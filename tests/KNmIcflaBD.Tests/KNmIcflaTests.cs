@@ -160,6 +160,7 @@ namespace KNmIcflaBD.Tests
             KNmIcfla registros = Conectado("localhost:8092");
             KNmIcfla sql = Conectado("localhost:8092");
             KNmIcfla generico = Conectado("localhost:8092");
+            KNmIcfla sesion = Conectado("localhost:8092");
             object owner = null;
             int errores;
             registros.AS_ApplyUpdates("Caida", "fila1", 0, out errores, ref owner);
@@ -174,6 +175,8 @@ namespace KNmIcflaBD.Tests
                 Assert.Equal(sql.AS_GetParams("MSysProcesos", ref owner), Assert.Single((object[])datos));
                 COMException e = Assert.Throws<COMException>(() => generico.Generic(new object[] { "x" }, out datos));
                 Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+                Assert.Equal(1, sesion.ProgramLogin(new object[] { "ana", "secreto" }, out datos, out error));
+                Assert.NotEmpty(error);
             }
             finally
             {

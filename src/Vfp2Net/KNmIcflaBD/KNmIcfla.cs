@@ -301,13 +301,13 @@ namespace KNmIcflaBD
             {
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException t)
             {
                 p_data_out = 0;
                 p_txtError = t.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
