@@ -25,11 +25,11 @@ namespace AppServer
             Thread.Sleep(Timeout.Infinite);
         }
 
-        // Abre el servicio en net.tcp://{valueA}/{valueB}, como lo busca Set_Appserver
-        public static ServiceHost Abrir(string valueA, string valueB)
+        // Abre el servicio en net.tcp://{servidor}/{servicio}, como lo busca Set_Appserver
+        public static ServiceHost Abrir(string servidor, string servicio)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorAplicaciones));
-            host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + "/" + valueB);
+            host.AddServiceEndpoint(typeof(IAppServerWcf), new NetTcpBinding(SecurityMode.None), "net.tcp://" + servidor + "/" + servicio);
             host.Open();
             return host;
         }

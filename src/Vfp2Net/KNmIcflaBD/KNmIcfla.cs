@@ -17,8 +17,8 @@ namespace KNmIcflaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmIcfla()
@@ -27,7 +27,7 @@ namespace KNmIcflaBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -37,11 +37,11 @@ namespace KNmIcflaBD
         /// <summary>
         /// Indica el Path donde se localiza el servidor
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ValreviaDiscovery.ServiceWrapper<IAppServerWcf>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_servicio = servicio;
+            com = new ValreviaDiscovery.ServiceWrapper<IAppServerWcf>(servidor, servicio).Channel;
         }
 
 

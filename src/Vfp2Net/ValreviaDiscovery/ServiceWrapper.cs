@@ -9,12 +9,12 @@ namespace ValreviaDiscovery
     {
         public T Channel { get; private set; }
 
-        /// <param name="valueA">Dirección del servidor como host:puerto</param>
-        /// <param name="valueB">Nombre del servicio</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="servidor">Dirección del servidor como host:puerto</param>
+        /// <param name="servicio">Nombre del servicio</param>
+        public ServiceWrapper(string servidor, string servicio)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + "/" + valueB);
+            EndpointAddress direccion = new EndpointAddress("net.tcp://" + servidor + "/" + servicio);
             Channel = new ChannelFactory<T>(binding, direccion).CreateChannel();
         }
     }
