@@ -54,7 +54,7 @@ namespace KNmIcflaBD
             {
                 //* Conecta con el servidor y ejecuta el metodo * - Objeto de enlace con el AppServer
                 object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (ret == null) ? DBNull.Value : (object)ret;
+                return (ret == null) ? DBNull.Value : ret;
             }
             catch (FaultException e)
             {
@@ -65,14 +65,14 @@ namespace KNmIcflaBD
                 InicializaServer();
                 //* Conecta con el servidor y ejecuta el metodo * - Objeto de enlace con el AppServer
                 object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (ret == null) ? DBNull.Value : (object)ret;
+                return (ret == null) ? DBNull.Value : ret;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 //* Conecta con el servidor y ejecuta el metodo * - Objeto de enlace con el AppServer
                 object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (ret == null) ? DBNull.Value : (object)ret;
+                return (ret == null) ? DBNull.Value : ret;
             }
             catch (Exception ew)
             {
@@ -85,7 +85,7 @@ namespace KNmIcflaBD
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) { Params = ""; }
             object[] Prm;
-            if (((Params is object[]) && !(Params is DBNull)))
+            if (Params is object[])
             {
                 Prm = (object[])Params;
             }
@@ -287,9 +287,8 @@ namespace KNmIcflaBD
             try
             {
                 g_data_in = p_data_in;
-                object[] pData_in = (object[])p_data_in;
                 object[] _data_out;
-                int pIntRetorno = com.ProgramLogin(pData_in, out _data_out, out p_txtError);
+                int pIntRetorno = com.ProgramLogin((object[])p_data_in, out _data_out, out p_txtError);
                 p_data_out = _data_out;
                 return pIntRetorno;
             }
@@ -408,9 +407,8 @@ namespace KNmIcflaBD
         {
             try
             {
-                object[] vecPrograma = (object[])pArrPrograma;
                 object[] resultado;
-                com.BuscarPathProgramaArreglo(vecPrograma, pStParams, pStTipUsua, pStCodUsua, out resultado);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out resultado);
                 pDataOUT = resultado;
             }
             catch (FaultException e)
@@ -436,9 +434,7 @@ namespace KNmIcflaBD
         {
             try
             {
-                object[] vecData = (object[])pDataIN;
-                int resRMT = com.GenerarRMT(vecData);
-                return resRMT;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -462,8 +458,7 @@ namespace KNmIcflaBD
         {
             try
             {
-                object[] vecData = (object[])pDataIN;
-                com.AsignaEmpresa(vecData);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -489,9 +484,8 @@ namespace KNmIcflaBD
 
             try
             {
-                object[] vecData = (object[])pDataIN;
-                object[] resSQL;           
-                int res = com.EjecutarSQL(vecData, out resSQL, out pStError);
+                object[] resSQL;
+                int res = com.EjecutarSQL((object[])pDataIN, out resSQL, out pStError);
                 pDataOUT = resSQL;
                 return res;
             }
@@ -502,18 +496,16 @@ namespace KNmIcflaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] vecData1 = (object[])pDataIN;
                 object[] resSQL1;
-                int res1 = com.EjecutarSQL(vecData1, out resSQL1, out pStError);
+                int res1 = com.EjecutarSQL((object[])pDataIN, out resSQL1, out pStError);
                 pDataOUT = resSQL1;
                 return res1;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] vecData1 = (object[])pDataIN;
                 object[] resSQL1;
-                int res1 = com.EjecutarSQL(vecData1, out resSQL1, out pStError);
+                int res1 = com.EjecutarSQL((object[])pDataIN, out resSQL1, out pStError);
                 pDataOUT = resSQL1;
                 return res1;
             }
