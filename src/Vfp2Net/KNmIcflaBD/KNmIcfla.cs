@@ -19,7 +19,7 @@ namespace KNmIcflaBD
         private string g_Txterror;
         private string g_servidor;
         private string g_servicio;
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KNmIcfla()
         {
@@ -157,7 +157,7 @@ namespace KNmIcflaBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -184,7 +184,7 @@ namespace KNmIcflaBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -211,7 +211,7 @@ namespace KNmIcflaBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -238,7 +238,7 @@ namespace KNmIcflaBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -263,7 +263,7 @@ namespace KNmIcflaBD
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -340,11 +340,11 @@ namespace KNmIcflaBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + Message);
+                throw new COMException(t.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -365,11 +365,11 @@ namespace KNmIcflaBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -390,11 +390,11 @@ namespace KNmIcflaBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -417,11 +417,11 @@ namespace KNmIcflaBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -442,11 +442,11 @@ namespace KNmIcflaBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -466,11 +466,11 @@ namespace KNmIcflaBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException t)
             {
-                throw new COMException(t.GetType().FullName + "  " + Message);
+                throw new COMException(t.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
